@@ -1,0 +1,9 @@
+namespace GALREVAN.PIM.Business.Models
+{
+    public class ProductProductUpdateModel
+    {
+        public string DefaultCode { get; set; }
+        public double? Cost { get; set; }
+        public string MessageMainAttachmentPath { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace GALREVAN.PIM.Business.Models
+{
+    public class ProductSearchResponseModel
+    {
+    }
+}

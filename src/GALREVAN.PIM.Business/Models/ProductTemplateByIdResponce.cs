@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace GALREVAN.PIM.Business.Models
+{
+    public class ProductTemplateByIdResponse
+    {
+        public ProductTemplateModel ProductTemplate { get; set; }
+        public List<TemplateAttributeModel> Attributes { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using GALREVAN.Framework.Common;
+
+namespace GALREVAN.PIM.Business.Models
+{
+    public class UomUomQueryModel : PaginationRequest
+    {
+        public string Name { get; set; }
+        public string UomType { get; set; }
+        public string MeasureType { get; set; }
+    }
+}
