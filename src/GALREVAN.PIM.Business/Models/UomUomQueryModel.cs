@@ -7,5 +7,7 @@ namespace GALREVAN.PIM.Business.Models
         public string Name { get; set; }
         public string UomType { get; set; }
         public string MeasureType { get; set; }
+        public Guid? CategoryId { get; set; }
+        public bool? Active { get; set; }
     }
 }

@@ -12,7 +12,7 @@ using GALREVAN.PIM.Entities;
 #endregion
 namespace GALREVAN.PIM.Business
 {
-    public class ProductAttributeRepositoryV2 : IProductAttributeRepositoryV2
+    public class ProductAttributeRepositoryV2 : IProductAttributeV2Repository
     {
         private readonly PIMServiceDbContext _dataContext;
 
@@ -44,6 +44,11 @@ namespace GALREVAN.PIM.Business
         public async Task<ProductAttribute> FindAsync(Guid applicationId, string type, Guid id)
         {
             return await _dataContext.ProductAttribute.AsNoTracking().Where(x => x.ApplicationId == applicationId && x.Type == type && x.Id == id).FirstOrDefaultAsync();
+        }
+
+        public async Task<ProductAttribute> FindAsync(Guid applicationId, string type, string code)
+        {
+            return await _dataContext.ProductAttribute.AsNoTracking().Where(x => x.ApplicationId == applicationId && x.Type == type && x.Code == code).FirstOrDefaultAsync();
         }
 
         public async Task<Pagination<ProductAttribute>> GetAllAsync(Guid applicationId, ProductAttributeQueryModel queryModel)

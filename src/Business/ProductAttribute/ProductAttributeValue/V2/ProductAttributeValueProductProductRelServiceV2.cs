@@ -1,6 +1,6 @@
 namespace GALREVAN.PIM.Business
 {
-    public class ProductAttributeValueProductProductRelServiceV2 : IProductAttributeValueProductProductRelServiceV2
+    public class ProductAttributeValueProductProductRelServiceV2 : IProductAttributeValueProductProductRelV2Service
     {
         public ProductAttributeValueProductProductRelServiceV2() { }
     }

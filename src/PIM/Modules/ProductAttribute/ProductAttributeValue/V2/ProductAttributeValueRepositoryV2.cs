@@ -15,7 +15,7 @@ using LinqKit;
 
 namespace GALREVAN.PIM.Business
 {
-    public class ProductAttributeValueRepositoryV2 : IProductAttributeValueRepositoryV2
+    public class ProductAttributeValueRepositoryV2 : IProductAttributeValueV2Repository
     {
         private readonly PIMServiceDbContext _dataContext;
 
@@ -38,6 +38,11 @@ namespace GALREVAN.PIM.Business
         public async Task<ProductAttributeValue> FindAsync(Guid applicationId, Guid id)
         {
             return await _dataContext.ProductAttributeValue.AsNoTracking().FirstOrDefaultAsync(x => x.ApplicationId == applicationId && x.Id == id);
+        }
+
+        public async Task<ProductAttributeValue> FindAsync(Guid applicationId, Guid attributeId, string code)
+        {
+            return await _dataContext.ProductAttributeValue.AsNoTracking().FirstOrDefaultAsync(x => x.ApplicationId == applicationId && x.AttributeId == attributeId && x.Code == code);
         }
 
         public async Task<Pagination<ProductAttributeValue>> GetAllAsync(Guid applicationId, ProductAttributeValueQueryModel queryModel)

@@ -7,11 +7,11 @@ using GALREVAN.PIM.Entities;
 #endregion
 namespace GALREVAN.PIM.Business
 {
-    public class ProductAttributeValueServiceV2 : IProductAttributeValueServiceV2
+    public class ProductAttributeValueServiceV2 : IProductAttributeValueV2Service
     {
-        private readonly IProductAttributeValueRepositoryV2 _productAttributeValueRepository;
+        private readonly IProductAttributeValueV2Repository _productAttributeValueRepository;
 
-        public ProductAttributeValueServiceV2(IProductAttributeValueRepositoryV2 productAttributeValueRepository)
+        public ProductAttributeValueServiceV2(IProductAttributeValueV2Repository productAttributeValueRepository)
         {
             _productAttributeValueRepository = productAttributeValueRepository;
         }

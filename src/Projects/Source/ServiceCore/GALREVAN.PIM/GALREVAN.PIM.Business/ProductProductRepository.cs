@@ -119,6 +119,7 @@ namespace GALREVAN.PIM.Business
                     };
             }
 
+            queryModel.ApplicationIds = applicationIds;
             var querySql = QueryExtentions.BuildQueryGetProductProductInformation(_dataContext);
             var queryable = querySql.AppendWhere(queryModel)
                 .OrderBy(x => x.productVariant.IsDefault).ThenByDescending(x => x.productVariant.CreatedOnDate)

@@ -1,0 +1,6 @@
+namespace GALREVAN.PIM.Business
+{
+    public class ProductTemplateService : IProductTemplateService
+    {
+    }
+}

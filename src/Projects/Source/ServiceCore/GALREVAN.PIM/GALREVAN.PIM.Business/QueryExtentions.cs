@@ -1,0 +1,108 @@
+using GALREVAN.Framework.Common;
+using GALREVAN.Framework.DB.Extensions;
+using GALREVAN.PIM.DB;
+using GALREVAN.PIM.Entities;
+using GALREVAN.PIM.Models;
+using LinqKit;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace GALREVAN.PIM.Business
+{
+    /// <summary>
+    /// A variant (productVariant) with its product template (ProductProduct) and the template's unit
+    /// </summary>
+    public class ProductProductInformation
+    {
+        public ProductProduct productVariant { get; set; }
+        public ProductTemplate ProductProduct { get; set; }
+        public UomUom Uom { get; set; }
+    }
+
+    public static class QueryExtentions
+    {
+        public static IQueryable<ProductProductInformation> BuildQueryGetProductProductInformation(PIMServiceDbContext dataContext)
+        {
+            return from variant in dataContext.ProductProducts
+                   join template in dataContext.ProductTemplates on variant.ProductTmplId equals template.Id
+                   join uom in dataContext.UomUoms on template.UomId equals uom.Id into uoms
+                   from uom in uoms.DefaultIfEmpty()
+                   select new ProductProductInformation { productVariant = variant, ProductProduct = template, Uom = uom };
+        }
+
+        public static IQueryable<ProductProductInformation> AppendWhere(this IQueryable<ProductProductInformation> query, ProductProductQueryModel queryModel)
+        {
+            query = query.Where(x => !x.productVariant.IsDeleted && !x.ProductProduct.IsDeleted);
+
+            if (queryModel.ApplicationIds != null)
+                query = query.Where(x => queryModel.ApplicationIds.Contains(x.productVariant.ApplicationId));
+
+            if (queryModel.ProductCategoryIds != null)
+                query = query.Where(x => x.ProductProduct.CategoryId.HasValue && queryModel.ProductCategoryIds.Contains(x.ProductProduct.CategoryId.Value));
+
+            if (Guid.TryParse(queryModel.UserId, out var userId))
+                query = query.Where(x => x.productVariant.CreatedByUserId == userId);
+
+            if (queryModel.ListTextSearch != null && queryModel.ListTextSearch.Any())
+            {
+                var predicate = PredicateBuilder.New<ProductProductInformation>();
+                foreach (var ts in queryModel.ListTextSearch)
+                {
+                    predicate = predicate.Or(x => x.ProductProduct.Name.ToLower().Contains(ts.ToLower())
+                        || x.productVariant.DefaultCode.ToLower().Contains(ts.ToLower()));
+                }
+                query = query.Where(predicate);
+            }
+
+            return query;
+        }
+
+        /// <summary>
+        /// Keeps the items whose property, named by each key, contains the key's text. The view models are made on the client, so this runs there.
+        /// </summary>
+        public static IQueryable<T> ApplyClientExpressions<T>(this IQueryable<T> query, Dictionary<string, string> clientInputs)
+        {
+            if (clientInputs == null || clientInputs.Count == 0)
+                return query;
+
+            IEnumerable<T> items = query.AsEnumerable();
+            foreach (var input in clientInputs)
+            {
+                items = items.Where(x => x.GetPropValue(input.Key)?.ToString()?.Contains(input.Value, StringComparison.OrdinalIgnoreCase) == true);
+            }
+            return items.AsQueryable();
+        }
+
+        public static Task<Pagination<T>> PaginateAsnyc<T>(this IQueryable<T> query, PaginationRequest request)
+        {
+            return query.GetPagedOrderAsync(request.CurrentPage ?? 1, request.PageSize ?? 20, null);
+        }
+    }
+
+    public static class DtoModel
+    {
+        public static ProductProductViewModel MapProductProductViewModel(ProductProductInformation entity)
+        {
+            return new ProductProductViewModel
+            {
+                Id = entity.productVariant.Id,
+                Type = entity.productVariant.Type,
+                Name = entity.ProductProduct.Name,
+                DefaultCode = entity.productVariant.DefaultCode,
+                VariantFullName = entity.productVariant.VariantFullName,
+                ProductTmplId = entity.productVariant.ProductTmplId,
+                ProductTmplName = entity.ProductProduct.Name,
+                CategoryId = entity.ProductProduct.CategoryId,
+                CategoryName = entity.ProductProduct.CategoryName,
+                UomId = entity.ProductProduct.UomId,
+                UomName = entity.Uom == null ? null : entity.Uom.Name,
+                ListPrice = entity.ProductProduct.ListPrice,
+                Cost = entity.productVariant.Cost,
+                ImageUrl = entity.productVariant.ImageUrl,
+                Active = entity.productVariant.Active
+            };
+        }
+    }
+}
