@@ -28,8 +28,6 @@ namespace GALREVAN.Framework.Common
     {
         private static readonly ConcurrentDictionary<(Type, Type, bool), IMapper> Mappers = new();
 
-        public static IMapper GetMapper<TSource, TDest>() => GetMapper<TSource, TDest>(false);
-
         public static IMapper GetIgnoreNullMapper<TSource, TDest>() => GetMapper<TSource, TDest>(true);
 
         private static IMapper GetMapper<TSource, TDest>(bool ignoreNull) =>
@@ -40,9 +38,7 @@ namespace GALREVAN.Framework.Common
                     map.ForAllMembers(o => o.Condition((src, dest, srcMember) => srcMember != null));
             }).CreateMapper());
 
-        public static TDest AutoMap<TSource, TDest>(TSource source) => GetMapper<TSource, TDest>().Map<TSource, TDest>(source);
-
-        public static TDest AutoMap<TSource, TDest>(TSource source, TDest destination) => GetMapper<TSource, TDest>().Map(source, destination);
+        public static TDest AutoMap<TSource, TDest>(TSource source) => GetMapper<TSource, TDest>(false).Map<TSource, TDest>(source);
 
         public static Pagination<TDest> AutoMap<TSource, TDest>(Pagination<TSource> source) => new Pagination<TDest>
         {

@@ -280,7 +280,7 @@ namespace GALREVAN.PIM.Business
             }
 
             //update product product
-            var productProduct = AutoMapperUtils.AutoMap<ProductProductUpdateModel, ProductProduct>(request);
+            var productProduct = AutoMapperUtils.GetIgnoreNullMapper<ProductProductUpdateModel, ProductProduct>().Map(request, productProductBefore);
             _dataContext.ProductProducts.Update(productProduct);
 
             //change when datetime change
@@ -357,7 +357,7 @@ namespace GALREVAN.PIM.Business
             }
 
             //update product product
-            var productProduct = AutoMapperUtils.AutoMap<ProductProductUpdateModel, ProductProduct>(request);
+            var productProduct = AutoMapperUtils.GetIgnoreNullMapper<ProductProductUpdateModel, ProductProduct>().Map(request, productProductBefore);
             _dataContext.ProductProducts.Update(productProduct);
 
             //change when datetime change
