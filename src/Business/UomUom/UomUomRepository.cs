@@ -191,15 +191,8 @@ namespace GALREVAN.PIM.Business {
         /// </summary>
         public async Task<Models.UomUomTemplateResponseImportExcel> ImportUomsAsync(Guid applicationId, Guid actorId, IFormFile file, string webRoot) {
             var (_, result, validUoms) = await ValidateAsync(applicationId, file);
-            foreach (var uomUom in validUoms) {
-                uomUom.Id = Guid.NewGuid();
-                uomUom.ApplicationId = applicationId;
-                uomUom.CreateTracking(actorId);
-                uomUom.UpdateTracking(actorId);
-            }
-
-            _dataContext.UomUoms.AddRange(validUoms);
-            await _dataContext.SaveChangesAsync();
+            foreach (var category in validUoms.GroupBy(x => x.CategoryId.Value))
+                await CreateManyAsync(applicationId, category.Key, category.ToList(), actorId);
             return result;
         }
 
