@@ -12,7 +12,6 @@ namespace GALREVAN.QRService.Entities
     public class QREntity
     {
         public Guid Id { get; set; }
-        public Guid ApplicationId { get; set; }
         public string Code { get; set; }
         public string Name { get; set; }
         public string Description { get; set; }
@@ -48,7 +47,6 @@ namespace GALREVAN.QRService.Business
                 throw new ArgumentException("QRCodeNotFound");
             if (entity.Id == Guid.Empty)
                 entity.Id = Guid.NewGuid();
-            entity.ApplicationId = applicationId;
             var png = PngByteQRCodeHelper.GetQRCode(entity.Content ?? string.Empty, QRCodeGenerator.ECCLevel.Q, 10);
             entity.ImageUrl = "data:image/png;base64," + Convert.ToBase64String(png);
             _codes[entity.Id] = entity;

@@ -17,7 +17,6 @@ namespace GALREVAN.PIM.Models
     public class ProductAttributeViewModel
     {
         public Guid Id { get; set; }
-        public Guid ApplicationId { get; set; }
         public string Type { get; set; }
         public string Code { get; set; }
         public string Name { get; set; }

@@ -36,7 +36,6 @@ namespace GALREVAN.PIM.Models
     public class ProductProductViewModel
     {
         public Guid Id { get; set; }
-        public string Type { get; set; }
         public string Name { get; set; }
         public string DefaultCode { get; set; }
         public string VariantFullName { get; set; }
@@ -48,8 +47,6 @@ namespace GALREVAN.PIM.Models
         public string UomName { get; set; }
         public decimal? ListPrice { get; set; }
         public double? Cost { get; set; }
-        public string ImageUrl { get; set; }
-        public bool Active { get; set; }
         public List<Guid> ProductAttributeRefs { get; set; }
     }
 

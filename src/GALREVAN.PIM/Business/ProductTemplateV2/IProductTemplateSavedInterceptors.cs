@@ -7,13 +7,13 @@ namespace GALREVAN.PIM.Business.ProductTemplates.Interceptors
 {
     public interface IProductTemplateBeforeSavedInterceptor
     {
-        int Order { get; set; }
+        int Order { get; }
         Task Intercept(Guid applicationId, ProductTemplate oldNodeEntity, ProductTemplate updatedNodeEntity, RequestUser actor);
     }
 
     public interface IProductTemplateAfterSavedInterceptor
     {
-        int Order { get; set; }
+        int Order { get; }
         Task Intercept(Guid applicationId, ProductTemplate oldNodeEntity, ProductTemplate updatedNodeEntity, RequestUser actor);
     }
 }

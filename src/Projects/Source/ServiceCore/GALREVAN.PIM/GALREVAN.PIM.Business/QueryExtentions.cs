@@ -88,7 +88,6 @@ namespace GALREVAN.PIM.Business
             return new ProductProductViewModel
             {
                 Id = entity.productVariant.Id,
-                Type = entity.productVariant.Type,
                 Name = entity.ProductProduct.Name,
                 DefaultCode = entity.productVariant.DefaultCode,
                 VariantFullName = entity.productVariant.VariantFullName,
@@ -99,9 +98,7 @@ namespace GALREVAN.PIM.Business
                 UomId = entity.ProductProduct.UomId,
                 UomName = entity.Uom == null ? null : entity.Uom.Name,
                 ListPrice = entity.ProductProduct.ListPrice,
-                Cost = entity.productVariant.Cost,
-                ImageUrl = entity.productVariant.ImageUrl,
-                Active = entity.productVariant.Active
+                Cost = entity.productVariant.Cost
             };
         }
     }
