@@ -69,6 +69,18 @@ namespace GALREVAN.PIM.Tests
         }
 
         [Fact]
+        public async Task VariantsAreListedInTheSortAskedFor()
+        {
+            await CreateTemplate("A");
+            await CreateTemplate("B");
+
+            var page = await List(new ProductProductQueryModel { Sort = "-defaultCode", CurrentPage = 2, PageSize = 2 });
+
+            Assert.Equal((6, 3), (page.TotalRecords, page.TotalPages));
+            Assert.Equal(new[] { "B", "A-red" }, page.Content.Select(v => v.DefaultCode));
+        }
+
+        [Fact]
         public async Task VariantsAreFoundByIdCodeHsCodeAndAttributeValue()
         {
             var template = await CreateTemplate("A");

@@ -76,6 +76,38 @@ namespace GALREVAN.PIM.Tests
         }
 
         [Fact]
+        public async Task ImportReadsBackTheExponentTheExportWrites()
+        {
+            Task Create(Guid applicationId, params UomUomRequestModel[] units) =>
+                _host.Run<IUomCategoryService, UomCategoryResponseModel>(s => s.SaveAsync(applicationId, new UomCategoryRequestModel { Name = "Weight", Code = "W", UomUoms = units.ToList() }, _host.ActorId));
+            await Create(_host.ApplicationId, new UomUomRequestModel { Name = "mg", UomType = "reference", Factor = 1, Rounding = 0.000001m, Active = true });
+            var otherApplicationId = Guid.NewGuid();
+            await Create(otherApplicationId);
+
+            using var exported = await _host.Run<IUomUomService, MemoryStream>(s => s.ExportUomsAsync(_host.ApplicationId, new UomExportFileRequestModel(), null));
+            var imported = await _host.Run<IUomUomService, UomUomTemplateResponseImportExcel>(s => s.ImportUomsAsync(otherApplicationId, _host.ActorId, Upload(exported), null));
+
+            Assert.Equal((1, 1), (imported.TotalRows, imported.TotalValidRows));
+            var units = await _host.Run<IUomUomService, Pagination<UomUomResponseModel>>(s => s.GetAllAsync(otherApplicationId, new UomUomQueryModel()));
+            Assert.Equal(0.000001m, units.Content.Single().Rounding);
+        }
+
+        [Fact]
+        public async Task ImportTakesACategoryNameThatTwoCategoriesShare()
+        {
+            foreach (var code in new[] { "PKG1", "PKG2" })
+                await _host.Run<IUomCategoryService, UomCategoryResponseModel>(s => s.SaveAsync(_host.ApplicationId, new UomCategoryRequestModel { Name = "Packaging", Code = code, UomUoms = new() }, _host.ActorId));
+
+            using var upload = Workbook(new[] { "box", "Packaging", "reference", "1", "1", "True" }, new[] { "pallet", "Packaging", "bigger", "40", "1", "True" });
+            var result = await _host.Run<IUomUomService, UomUomTemplateResponseImportExcel>(s => s.ImportUomsAsync(_host.ApplicationId, _host.ActorId, Upload(upload), null));
+
+            Assert.Equal((2, 2), (result.TotalRows, result.TotalValidRows));
+            var units = await _host.Run<IUomUomService, Pagination<UomUomResponseModel>>(s => s.GetAllAsync(_host.ApplicationId, new UomUomQueryModel()));
+            Assert.Equal(new[] { "box Packaging", "pallet Packaging" }, units.Content.Select(u => $"{u.Name} {u.CategoryName}"));
+            Assert.Single(units.Content.Select(u => u.CategoryId).Distinct());
+        }
+
+        [Fact]
         public async Task ValidationReportsEachRowsErrors()
         {
             await CreateCategory(_host.ApplicationId, "Weight", "kg");

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -201,9 +202,13 @@ namespace GALREVAN.PIM.Business {
             using (var stream = file.OpenReadStream())
                 workbook = WorkbookFactory.Create(stream);
 
-            var categories = await _dataContext.UomCategories.AsNoTracking()
+            // only a category's code is unique: a name that several categories share goes to the first of them by code
+            var categories = (await _dataContext.UomCategories.AsNoTracking()
                 .Where(x => x.ApplicationId == applicationId)
-                .ToDictionaryAsync(x => x.Name, x => x.Id);
+                .OrderBy(x => x.Code)
+                .ToListAsync())
+                .DistinctBy(x => x.Name)
+                .ToDictionary(x => x.Name, x => x.Id);
             var existingNames = (await _dataContext.UomUoms.AsNoTracking()
                 .Where(x => x.ApplicationId == applicationId)
                 .Select(x => x.Name)
@@ -237,11 +242,11 @@ namespace GALREVAN.PIM.Business {
                 var uomType = uomTypes.FirstOrDefault(x => x.Text == row.UomType || x.Value == row.UomType);
                 if (uomType == null)
                     row.Errors.Add($"Type not known: {row.UomType}");
-                if (decimal.TryParse(factor, out var factorValue))
+                if (decimal.TryParse(factor, NumberStyles.Number | NumberStyles.AllowExponent, null, out var factorValue))
                     row.Factor = factorValue;
                 else if (factor != string.Empty)
                     row.Errors.Add($"Factor is not a number: {factor}");
-                if (decimal.TryParse(rounding, out var roundingValue))
+                if (decimal.TryParse(rounding, NumberStyles.Number | NumberStyles.AllowExponent, null, out var roundingValue))
                     row.Rounding = roundingValue;
                 else if (rounding != string.Empty)
                     row.Errors.Add($"Rounding is not a number: {rounding}");

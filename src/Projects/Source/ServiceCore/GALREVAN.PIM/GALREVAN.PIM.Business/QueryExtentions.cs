@@ -75,9 +75,14 @@ namespace GALREVAN.PIM.Business
             return items.AsQueryable();
         }
 
+        /// <summary>
+        /// Pages the items; a sort asked for orders them where they are, on the client, as the view models are made there
+        /// </summary>
         public static Task<Pagination<T>> PaginateAsnyc<T>(this IQueryable<T> query, PaginationRequest request)
         {
-            return query.GetPagedOrderAsync(request.CurrentPage ?? 1, request.PageSize ?? 20, null);
+            if (!string.IsNullOrWhiteSpace(request.Sort))
+                query = query.ToList().AsQueryable();
+            return query.GetPagedOrderAsync(request.CurrentPage ?? 1, request.PageSize ?? 20, request.Sort);
         }
     }
 
