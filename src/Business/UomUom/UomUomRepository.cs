@@ -206,6 +206,7 @@ namespace GALREVAN.PIM.Business {
             var categories = (await _dataContext.UomCategories.AsNoTracking()
                 .Where(x => x.ApplicationId == applicationId)
                 .OrderBy(x => x.Code)
+                .Select(x => new { x.Name, x.Id })
                 .ToListAsync())
                 .DistinctBy(x => x.Name)
                 .ToDictionary(x => x.Name, x => x.Id);
