@@ -49,12 +49,14 @@ namespace GALREVAN.PIM.Business
             {
                 return string.Empty;
             }
-            switch (cell.CellType)
+            switch (cell.CellType == CellType.Formula ? cell.CachedFormulaResultType : cell.CellType)
             {
                 case CellType.String:
                     return cell.StringCellValue;
                 case CellType.Numeric:
                     return cell.NumericCellValue.ToString();
+                case CellType.Boolean:
+                    return cell.BooleanCellValue.ToString();
                 case CellType.Blank:
                     return string.Empty;
                 default:

@@ -63,21 +63,18 @@ namespace GALREVAN.PIM.Business
                     predicate.Or(p => p.Name.ToLower().Contains(ts.ToLower()));
                 }
             }
-            if (queryModel.AttributeIds != null && queryModel.AttributeIds.Any())
+            if (queryModel.AttributeIds != null)
             {
-                foreach(var attr in queryModel.AttributeIds)
-                {
-                    predicate.Or(p => p.AttributeId == attr);
-                } 
+                q = q.Where(p => queryModel.AttributeIds.Contains(p.AttributeId));
             }
-            if (queryModel.ListId != null && queryModel.ListId.Any())
+            if (queryModel.ListId != null)
             {
-                foreach (var id in queryModel.ListId)
-                {
-                    predicate.Or(p => p.Id == id);
-                }
+                q = q.Where(p => queryModel.ListId.Contains(p.Id));
             }
-            q = q.Where(predicate);
+            if (predicate.IsStarted)
+            {
+                q = q.Where(predicate);
+            }
             return q;
         }
 
@@ -105,8 +102,10 @@ namespace GALREVAN.PIM.Business
             else
             {
                 model.Id = existRecord.Id;
+                model.CreatedByUserId = existRecord.CreatedByUserId;
+                model.CreatedOnDate = existRecord.CreatedOnDate;
+                model.UpdateTracking(actorId);
                 existRecord = AutoMapperUtils.AutoMap<ProductAttributeValue, ProductAttributeValue>(model);
-                existRecord.UpdateTracking(actorId);
 
                 _dataContext.ProductAttributeValue.Update(existRecord);
             }

@@ -1,5 +1,6 @@
 using GALREVAN.Framework.Common;
 using GALREVAN.PIM.Business;
+using GALREVAN.PIM.DB;
 using GALREVAN.PIM.Entities;
 using GALREVAN.PIM.Models;
 using Xunit;
@@ -63,10 +64,13 @@ namespace GALREVAN.PIM.Tests
             var list = await _host.Run<IProductAttributeV2Service, Pagination<ProductAttribute>>(s => s.GetAllAsync(App, new ProductAttributeQueryModel { Sort = "-code" }));
             Assert.Equal(new[] { "size", "colour" }, list.Content.Select(a => a.Code));
 
+            Task<ProductAttribute> Stored(Guid id) => _host.Run<PIMServiceDbContext, ProductAttribute>(db => Task.FromResult(db.ProductAttribute.Single(a => a.Id == id)));
+            var createdOnDate = (await Stored(colour.Id)).CreatedOnDate;
             var renamed = await _host.Run<IProductAttributeV2Service, ProductAttributeViewModel>(s => s.SaveAsync(App,
                 new ProductAttribute { Id = colour.Id, Code = "colour", Name = "Colour", Type = "product", IsActive = true },
                 new() { new ProductAttributeValue { Code = "red", Name = "Red" }, new ProductAttributeValue { Code = "black", Name = "Black" } }, _host.ActorId));
             Assert.Equal(colour.Id, renamed.Id);
+            Assert.Equal(createdOnDate, (await Stored(colour.Id)).CreatedOnDate);
 
             var found = await _host.Run<IProductAttributeV2Service, ProductAttributeViewModel>(s => s.FindAsync(App, "product", colour.Id));
             Assert.Equal("Colour", found.Name);
@@ -75,10 +79,11 @@ namespace GALREVAN.PIM.Tests
             Assert.True(await _host.Run<IProductAttributeV2Service, bool>(s => s.CheckCodeExist(App, "size", "product")));
             Assert.False(await _host.Run<IProductAttributeV2Service, bool>(s => s.CheckCodeExist(App, "size", "service")));
 
+            Assert.Empty(await _host.Run<IProductAttributeV2Service, List<ProductAttribute>>(s => s.DeleteAsync(App, "service", new[] { size.Id })));
             var deleted = await _host.Run<IProductAttributeV2Service, List<ProductAttribute>>(s => s.DeleteAsync(App, "product", new[] { colour.Id }));
             Assert.Equal(colour.Id, deleted.Single().Id);
             var values = await _host.Run<IProductAttributeValueV2Service, Pagination<ProductAttributeValue>>(s => s.GetAllAsync(App, new ProductAttributeValueQueryModel { AttributeIds = new() { colour.Id, size.Id } }));
-            Assert.Equal(new[] { size.Id }, values.Content.Select(v => v.AttributeId).Distinct());
+            Assert.Equal(new[] { size.Id, size.Id, size.Id }, values.Content.Select(v => v.AttributeId));
         }
 
         [Fact]
@@ -93,11 +98,15 @@ namespace GALREVAN.PIM.Tests
             Assert.Equal(new[] { "red" }, byId.Content.Select(v => v.Code));
             var byText = await _host.Run<IProductAttributeValueV2Service, Pagination<ProductAttributeValue>>(s => s.GetAllAsync(App, new ProductAttributeValueQueryModel { ListTextSearch = new() { "E" } }));
             Assert.Equal(new[] { "blue", "green", "red" }, byText.Content.Select(v => v.Code).OrderBy(c => c));
+            var byAttributeAndText = await _host.Run<IProductAttributeValueV2Service, Pagination<ProductAttributeValue>>(s => s.GetAllAsync(App, new ProductAttributeValueQueryModel { AttributeIds = new() { colour.Id }, ListTextSearch = new() { "L" } }));
+            Assert.Equal(new[] { "blue" }, byAttributeAndText.Content.Select(v => v.Code));
+            Assert.Equal(6, (await _host.Run<IProductAttributeValueV2Service, Pagination<ProductAttributeValue>>(s => s.GetAllAsync(App, new ProductAttributeValueQueryModel()))).TotalRecords);
 
             var saved = await _host.Run<IProductAttributeValueV2Service, ProductAttributeValue>(s => s.SaveAsync(App, new ProductAttributeValue { AttributeId = colour.Id, Code = "red", Name = "Crimson", Active = true }, _host.ActorId));
             Assert.Equal(red.Id, saved.Id);
+            Assert.NotNull(saved.LastModifiedOnDate);
             var found = await _host.Run<IProductAttributeValueV2Service, ProductAttributeValue>(s => s.FindAsync(App, red.Id));
-            Assert.Equal("Crimson", found.Name);
+            Assert.Equal(("Crimson", red.CreatedOnDate), (found.Name, found.CreatedOnDate));
             var colours = await _host.Run<IProductAttributeValueV2Service, Pagination<ProductAttributeValue>>(s => s.GetAllAsync(App, new ProductAttributeValueQueryModel { AttributeIds = new() { colour.Id } }));
             Assert.Equal(3, colours.TotalRecords);
 

@@ -88,7 +88,11 @@ namespace GALREVAN.PIM.Tests
 
             Assert.Equal("A-red", (await _host.Run<IProductProductService, ProductProduct>(s => s.FindAsync(App, red.Id))).DefaultCode);
             Assert.Equal("A-red", (await _host.Run<IProductProductService, ProductProduct>(s => s.FindAsync(red.Id))).DefaultCode);
+            var otherApplicationId = Guid.NewGuid();
+            Assert.Null(await _host.Run<IProductProductService, ProductProduct>(s => s.FindAsync(otherApplicationId, red.Id)));
+            await CreateTemplate("A", null, otherApplicationId);
             Assert.Equal(red.Id, (await _host.Run<IProductProductService, ProductProduct>(s => s.FindByCodeAsync(App, "A-red", "product"))).Id);
+            Assert.Equal(otherApplicationId, (await _host.Run<IProductProductService, ProductProduct>(s => s.FindByCodeAsync(otherApplicationId, "A-red", "product"))).ApplicationId);
             Assert.Null(await _host.Run<IProductProductService, ProductProduct>(s => s.FindByCodeAsync(App, "A-red", "service")));
             Assert.Equal(template.ProductTemplate.Id, (await _host.Run<IProductProductService, ProductProduct>(s => s.FindByHSCodeAsync(App, "HS-A", "product"))).ProductTmplId);
             Assert.Equal(red.Id, (await _host.Run<IProductProductService, ProductProduct>(s => s.FindByAttributeAsync(App, _red, template.ProductTemplate.Id))).Id);

@@ -58,7 +58,7 @@ namespace GALREVAN.PIM.Tests
             Assert.StartsWith("data:image/png;base64,", Metadata(shirt.ProductTemplate, "QrImageUrl"));
             Assert.Equal(shirt.ProductTemplate.DefaultCode, Metadata(shirt.ProductTemplate, "QrCode"));
             Assert.True(Guid.TryParse(Metadata(shirt.ProductTemplate, "QrId"), out _));
-            Assert.Null(cap.ProductTemplate.MetadataContentObjs);
+            Assert.Equal(cap.ProductTemplate.DefaultCode, Metadata(cap.ProductTemplate, "QrCode"));
             Assert.Equal(new[] { "shirt-red", "shirt-blue" }, shirt.ProductProducts.Select(v => v.DefaultCode));
 
             var found = await _host.Run<IProductTemplateV2Service, ProductTemplateV2ResponseModel>(s => s.FindAsync(App, "product", shirt.ProductTemplate.Id, true, true));
@@ -71,7 +71,9 @@ namespace GALREVAN.PIM.Tests
         public async Task SaveAgainReplacesTheOldVariantsAndLinksOnRequest()
         {
             var shirt = await SaveTemplate("shirt");
+            var createdOnDate = shirt.ProductTemplate.CreatedOnDate;
             shirt.ProductTemplate.Name = "T-shirt";
+            shirt.ProductTemplate.CreatedOnDate = null;
 
             var saved = await _host.Run<IProductTemplateV2Service, ProductTemplateV2ResponseModel>(s => s.SaveAsync(App, "product", new ProductTemplateRequestModel
             {
@@ -83,7 +85,7 @@ namespace GALREVAN.PIM.Tests
 
             var found = await _host.Run<IProductTemplateV2Service, ProductTemplateV2ResponseModel>(s => s.FindAsync("product", shirt.ProductTemplate.Id, false, true));
             Assert.Equal(shirt.ProductTemplate.DefaultCode, saved.ProductTemplate.DefaultCode);
-            Assert.Equal("T-shirt", found.ProductTemplate.Name);
+            Assert.Equal(("T-shirt", createdOnDate), (found.ProductTemplate.Name, found.ProductTemplate.CreatedOnDate));
             Assert.Equal(new[] { "shirt-blue " + _blue }, found.ProductProducts.Select(v => $"{v.DefaultCode} {string.Join(",", v.ProductAttributeRefs)}"));
 
             shirt.ProductTemplate.Name = "Polo";
@@ -135,9 +137,15 @@ namespace GALREVAN.PIM.Tests
 
             Assert.True(await _host.Run<IProductProductV2Service, bool>(s => s.FindByCodeAsync("shirt-red", "product", App)));
             var fromService = await _host.Run<IProductProductV2Service, ProductProduct>(s => s.FindAsync(red.Id));
+            var createdOnDate = fromService.CreatedOnDate;
             fromService.Cost = 4;
+            fromService.CreatedOnDate = null;
             await _host.Run<IProductProductV2Service, ProductProduct>(s => s.SaveAsync(fromService, App, _host.ActorId));
-            Assert.Equal(4, (await _host.Run<IProductProductV2Service, ProductProduct>(s => s.FindAsync(red.Id))).Cost);
+            var saved = await _host.Run<IProductProductV2Service, ProductProduct>(s => s.FindAsync(red.Id));
+            Assert.Equal((4.0, createdOnDate), (saved.Cost, saved.CreatedOnDate));
+            fromService.Cost = 6;
+            await _host.Run<IProductProductV2Repository, ProductProduct>(s => s.SaveAsync(fromService, _host.ActorId));
+            Assert.Equal(6, (await _host.Run<IProductProductV2Service, ProductProduct>(s => s.FindAsync(red.Id))).Cost);
         }
 
         [Fact]

@@ -47,6 +47,11 @@ namespace GALREVAN.PIM.Tests
         [Fact]
         public async Task UnknownCategoryIsNotFound()
         {
+            var weight = await CreateCategory("W", "kg");
+            await _host.Run<IUomCategoryService, UomCategoryResponseModel>(s => s.FindAsync(_host.ApplicationId, weight.Id));
+            var ofOtherApplication = await Assert.ThrowsAsync<ArgumentException>(() =>
+                _host.Run<IUomCategoryService, UomCategoryResponseModel>(s => s.FindAsync(Guid.NewGuid(), weight.Id)));
+            Assert.Equal("UomCategory Not Found", ofOtherApplication.Message);
             var byId = await Assert.ThrowsAsync<ArgumentException>(() =>
                 _host.Run<IUomCategoryService, UomCategoryResponseModel>(s => s.FindAsync(_host.ApplicationId, Guid.NewGuid())));
             var byCode = await Assert.ThrowsAsync<ArgumentException>(() =>

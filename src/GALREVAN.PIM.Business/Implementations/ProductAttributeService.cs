@@ -41,6 +41,10 @@ namespace GALREVAN.PIM.Business.Implementations
                 }
             }
             await _dataContext.SaveChangesAsync();
+            foreach (var id in deleteIds)
+            {
+                InvalidCache(id);
+            }
             return true;
         }
 

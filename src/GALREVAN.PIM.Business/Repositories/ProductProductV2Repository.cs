@@ -172,6 +172,8 @@ namespace GALREVAN.PIM.Business
             }
             else
             {
+                item.CreatedByUserId = current.CreatedByUserId;
+                item.CreatedOnDate = current.CreatedOnDate;
                 current = item.AutoMap<ProductProduct, ProductProduct>();
                 current.ApplicationId = appId;
                 current.LastModifiedByUserId = actorId;
@@ -188,6 +190,10 @@ namespace GALREVAN.PIM.Business
             var current = await FindAsync(item.Id);
             if (current != null)
             {
+                item.ApplicationId = current.ApplicationId;
+                item.CreatedByUserId = current.CreatedByUserId;
+                item.CreatedOnDate = current.CreatedOnDate;
+                current = item.AutoMap<ProductProduct, ProductProduct>();
                 current.LastModifiedByUserId = actorId;
                 current.LastModifiedOnDate = DateTime.UtcNow;
                 _dbContext.ProductProducts.Update(current);

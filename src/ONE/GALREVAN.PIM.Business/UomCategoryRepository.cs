@@ -57,7 +57,7 @@ namespace GALREVAN.PIM.Business
 
 		public virtual async Task<UomCategory?> FindAsync(Guid applicationId, Guid id)
 		{
-			var cacheKey = BuildCacheKey(id);
+			var cacheKey = BuildCacheKey(applicationId, id);
 			return await _cacheService.GetOrCreate(
 				cacheKey,
 				async () =>
@@ -118,7 +118,7 @@ namespace GALREVAN.PIM.Business
 			await _dataContext.SaveChangesAsync();
 
 			// clear cache
-			InvalidCache(uomCategory.Id);
+			InvalidCache(applicationId, uomCategory.Id);
 
 			return uomCategory;
 		}
@@ -144,7 +144,7 @@ namespace GALREVAN.PIM.Business
 			// clear cache
 			foreach (var deleteId in deleteIds)
 			{
-				InvalidCache(deleteId);
+				InvalidCache(applicationId, deleteId);
 			}
 
 			return listProduct;
@@ -166,18 +166,18 @@ namespace GALREVAN.PIM.Business
 
 		#region Invalid Cache
 
-		private void InvalidCache(Guid id)
+		private void InvalidCache(Guid applicationId, Guid id)
 		{
-			var cacheKey = BuildCacheKey(id);
+			var cacheKey = BuildCacheKey(applicationId, id);
 			var cacheMasterKey = BuildCacheMasterKey();
 
 			_cacheService.Remove(cacheKey);
 			_cacheService.Remove(cacheMasterKey);
 		}
 
-		private string BuildCacheKey(Guid id)
+		private string BuildCacheKey(Guid applicationId, Guid id)
 		{
-			return $"{CachePrefix}{id}";
+			return $"{CachePrefix}{applicationId}-{id}";
 		}
 
 		private string BuildCacheMasterKey()

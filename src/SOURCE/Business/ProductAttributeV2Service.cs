@@ -32,12 +32,12 @@ namespace GALREVAN.PIM.Business
 			{
 				CurrentPage = 1,
 				PageSize = 999,
-				AttributeIds = deleteIds.ToList()
+				AttributeIds = productAttribute.Select(x => x.Id).ToList()
 			};
-			var productAttributeValues = await _productAttributeValueRepositoryV2.GetAllAsync(applicationId, querryModel);
-			if (productAttributeValues.Content.Any())
+			var productAttributeValues = await _productAttributeValueRepositoryV2.ListAllAsync(applicationId, querryModel);
+			if (productAttributeValues.Any())
 			{
-				await _productAttributeValueRepositoryV2.DeleteAsync(productAttributeValues.Content.Select(x => x.Id).ToArray());
+				await _productAttributeValueRepositoryV2.DeleteAsync(productAttributeValues.Select(x => x.Id).ToArray());
 			}
 
 			return productAttribute;

@@ -133,8 +133,10 @@ namespace GALREVAN.PIM.Business
 			}
 			else
 			{
+				model.CreatedByUserId = entity.CreatedByUserId;
+				model.CreatedOnDate = entity.CreatedOnDate;
+				model.UpdateTracking(actorId);
 				entity = model.AutoMap<ProductAttribute, ProductAttribute>();
-				entity.UpdateTracking(actorId);
 				_dataContext.ProductAttribute.Update(entity);
 			}
 

@@ -205,7 +205,7 @@ namespace GALREVAN.PIM.Business
         {
             var productTemplate = await _productTemplateV2Repository.FindAsync(id);
 
-            if (productTemplate == null)
+            if (productTemplate == null || productTemplate.Type != type)
             {
                 throw new ArgumentException("ProductTemplateNotFound");
             }

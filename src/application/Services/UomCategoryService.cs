@@ -58,7 +58,7 @@ namespace GALREVAN.PIM.Business.Implementations
 
         public virtual async Task<UomCategory?> GetAsync(Guid applicationId, Guid id)
         {
-            var cacheKey = BuildCacheKey(id);
+            var cacheKey = BuildCacheKey(applicationId, id);
             var result = await _cacheService.GetOrCreate(
                 cacheKey,
                 async () =>
@@ -97,9 +97,10 @@ namespace GALREVAN.PIM.Business.Implementations
                 dbUomCategory.LastModifiedByUserId = actorId;
 
                 _dataContext.UomCategories.Update(dbUomCategory);
+                uomCategory = dbUomCategory;
             }
             await _dataContext.SaveChangesAsync();
-            InvalidCache(uomCategory.Id);
+            InvalidCache(applicationId, uomCategory.Id);
             return uomCategory;
         }
         public virtual async Task<List<UomCategory>> DeleteManyAsync(Guid applicationId, Guid[] deleteIds)
@@ -118,22 +119,22 @@ namespace GALREVAN.PIM.Business.Implementations
             await _dataContext.SaveChangesAsync();
             foreach (var id in deleteIds)
             {
-                InvalidCache(id);
+                InvalidCache(applicationId, id);
             }
             return listUomCategory;
         }
         #region Cache
 
-        private void InvalidCache(Guid id)
+        private void InvalidCache(Guid applicationId, Guid id)
         {
-            var cacheKey = BuildCacheKey(id);
+            var cacheKey = BuildCacheKey(applicationId, id);
             var cacheMasterKey = BuildCacheMasterKey();
             _cacheService.Remove(cacheKey);
             _cacheService.Remove(cacheMasterKey);
         }
-        private string BuildCacheKey(Guid id)
+        private string BuildCacheKey(Guid applicationId, Guid id)
         {
-            return $"{CachePrefix}{id}";
+            return $"{CachePrefix}{applicationId}-{id}";
         }
         private string BuildCacheMasterKey()
         {

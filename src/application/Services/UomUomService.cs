@@ -66,7 +66,7 @@ namespace GALREVAN.PIM.Business.Implementations
 
         public virtual async Task<UomUom?> GetAsync(Guid applicationId, Guid id)
         {
-            var cacheKey = BuildCacheKey(id);
+            var cacheKey = BuildCacheKey(applicationId, id);
             var result = await _cacheService.GetOrCreate(
                 cacheKey,
                 async () =>
@@ -105,9 +105,10 @@ namespace GALREVAN.PIM.Business.Implementations
                 dbuomUom.LastModifiedByUserId = actorId;
 
                 _dataContext.UomUoms.Update(dbuomUom);
+                uomUom = dbuomUom;
             }
             await _dataContext.SaveChangesAsync();
-            InvalidCache(uomUom.Id);
+            InvalidCache(applicationId, uomUom.Id);
             return uomUom;
         }
         public virtual async Task<List<UomUom>> DeleteManyAsync(Guid applicationId, Guid[] deleteIds)
@@ -126,22 +127,22 @@ namespace GALREVAN.PIM.Business.Implementations
             await _dataContext.SaveChangesAsync();
             foreach (var id in deleteIds)
             {
-                InvalidCache(id);
+                InvalidCache(applicationId, id);
             }
             return listuomUom;
         }
         #region Cache
 
-        private void InvalidCache(Guid id)
+        private void InvalidCache(Guid applicationId, Guid id)
         {
-            var cacheKey = BuildCacheKey(id);
+            var cacheKey = BuildCacheKey(applicationId, id);
             var cacheMasterKey = BuildCacheMasterKey();
             _cacheService.Remove(cacheKey);
             _cacheService.Remove(cacheMasterKey);
         }
-        private string BuildCacheKey(Guid id)
+        private string BuildCacheKey(Guid applicationId, Guid id)
         {
-            return $"{CachePrefix}{id}";
+            return $"{CachePrefix}{applicationId}-{id}";
         }
         private string BuildCacheMasterKey()
         {

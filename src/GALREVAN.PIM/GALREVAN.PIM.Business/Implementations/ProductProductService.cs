@@ -111,7 +111,7 @@ namespace GALREVAN.PIM.Business.Implementations
         /// <returns></returns>
         public virtual async Task<ProductProduct> FindAsync(Guid applicationId, Guid id)
         {
-            var cacheKey = BuildCacheKey(id);
+            var cacheKey = BuildCacheKey(applicationId, id);
 
             var data = await _cacheService.GetOrCreate(
                             cacheKey,
@@ -127,10 +127,11 @@ namespace GALREVAN.PIM.Business.Implementations
         /// <summary>
         /// Invalids the cache.
         /// </summary>
+        /// <param name="applicationId">The application identifier.</param>
         /// <param name="id">The identifier.</param>
-        private void InvalidCache(Guid id)
+        private void InvalidCache(Guid applicationId, Guid id)
         {
-            var cacheKey = BuildCacheKey(id);
+            var cacheKey = BuildCacheKey(applicationId, id);
             var cacheMasterKey = BuildCacheMasterKey();
 
             _cacheService.Remove(cacheKey);
@@ -198,6 +199,10 @@ namespace GALREVAN.PIM.Business.Implementations
             var info = await FindAsync(applicationId, id);
 
             var productProduct = info;
+            if (productProduct == null)
+            {
+                throw new ArgumentException(IProductProductService.Message_ProductProductNotFound);
+            }
             if (productProduct.Cost != request.Cost)
             {
                 isChangePrice = true;
@@ -216,9 +221,11 @@ namespace GALREVAN.PIM.Business.Implementations
                 {
                     if (request.ToDate != null)
                     {
-                        var compareFromDate = DateTime.Compare((DateTime)request.FromDate, DateTime.Parse(productPriceHistory.MetadataContentObjs.Find(m => m.FieldName == "FromDate")!.FieldValues!));
-                        var compareToDate = DateTime.Compare((DateTime)request.ToDate, DateTime.Parse(productPriceHistory.MetadataContentObjs.Find(m => m.FieldName == "ToDate")!.FieldValues!));
-                        if (compareFromDate != 0 || compareToDate != 0)
+                        var fromDateValue = productPriceHistory.MetadataContentObjs?.Find(m => m.FieldName == "FromDate");
+                        var toDateValue = productPriceHistory.MetadataContentObjs?.Find(m => m.FieldName == "ToDate");
+                        if (fromDateValue == null || toDateValue == null
+                            || DateTime.Compare((DateTime)request.FromDate, DateTime.Parse(fromDateValue.FieldValues!)) != 0
+                            || DateTime.Compare((DateTime)request.ToDate, DateTime.Parse(toDateValue.FieldValues!)) != 0)
                         {
                             isChangeDateApplyPrice = true;
                         }
@@ -295,7 +302,7 @@ namespace GALREVAN.PIM.Business.Implementations
 
             foreach (var id in deleteIds)
             {
-                InvalidCache(id);
+                InvalidCache(applicationId, id);
             }
             return listProductProductDeleted;
         }
@@ -351,7 +358,8 @@ namespace GALREVAN.PIM.Business.Implementations
                 ProductProductCode = p.DefaultCode!,
                 ProductTemplateId = p.ProductTemplate.Id,
                 ProductProductId = p.Id,
-                TaxTypeId = p.ProductTemplate.TaxTypeId
+                TaxTypeId = p.ProductTemplate.TaxTypeId,
+                LastModifiedOnDate = p.LastModifiedOnDate
             }).OrderByDescending(c => c.LastModifiedOnDate).ToListAsync();
             return data.ToList();
         }
@@ -421,7 +429,8 @@ namespace GALREVAN.PIM.Business.Implementations
                 TaxType = p.ProductTemplate.TaxType,
                 Uom = p.ProductTemplate.Uom,
                 VariantFullName = p.VariantFullName,
-                ProductCategory = p.ProductTemplate.ProductCategory!
+                ProductCategory = p.ProductTemplate.ProductCategory!,
+                LastModifiedOnDate = p.LastModifiedOnDate
             }).OrderByDescending(c => c.LastModifiedOnDate).ToListAsync();
             return data.ToList();
 
@@ -430,11 +439,12 @@ namespace GALREVAN.PIM.Business.Implementations
         /// <summary>
         /// Builds the cache key.
         /// </summary>
+        /// <param name="applicationId">The application identifier.</param>
         /// <param name="id">The identifier.</param>
         /// <returns></returns>
-        private string BuildCacheKey(Guid id)
+        private string BuildCacheKey(Guid applicationId, Guid id)
         {
-            return $"{CachePrefix}{id}";
+            return $"{CachePrefix}{applicationId}-{id}";
         }
 
         /// <summary>

@@ -64,13 +64,17 @@ namespace GALREVAN.PIM.Business
         {
             var model = await _dataContext.ProductTemplates
                .AsNoTracking()
-               .FirstOrDefaultAsync(x => x.DefaultCode == code && !x.IsDeleted && x.ApplicationId == appId);
+               .FirstOrDefaultAsync(x => x.DefaultCode == code && x.Type == type && !x.IsDeleted && x.ApplicationId == appId);
             return model != null;
         }
 
         public async Task<ProductTemplate> SaveAsync(ProductTemplate item, Guid applicationId, Guid actorId)
         {
             var model = await FindAsync(item.Id);
+            if (model != null && model.ApplicationId != applicationId)
+            {
+                throw new ArgumentException("ProductTemplateNotFound");
+            }
 
             if (model == null)
             {
@@ -87,6 +91,8 @@ namespace GALREVAN.PIM.Business
             }
             else
             {
+                item.CreatedByUserId = model.CreatedByUserId;
+                item.CreatedOnDate = model.CreatedOnDate;
                 model = item.AutoMap<ProductTemplate, ProductTemplate>();
                 model.ApplicationId = applicationId;
                 model.LastModifiedByUserId = actorId;

@@ -171,10 +171,11 @@ public class ProductAttributeRepository : IProductAttributeRepository
                 }
                 else
                 {
+                    var stored = _dataContext.ProductAttributeValue.AsNoTracking().FirstOrDefault(v => v.Id == x.Id);
                     x.AttributeId = model.Id;
                     x.ApplicationId = appId;
-                    x.CreatedByUserId = actorId;
-                    x.CreatedOnDate = DateTime.Now;
+                    x.CreatedByUserId = stored?.CreatedByUserId ?? actorId;
+                    x.CreatedOnDate = stored?.CreatedOnDate ?? DateTime.Now;
                     x.LastModifiedByUserId = actorId;
                     x.LastModifiedOnDate = DateTime.Now;
 

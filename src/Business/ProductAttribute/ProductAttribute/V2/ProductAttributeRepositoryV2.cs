@@ -118,8 +118,10 @@ namespace GALREVAN.PIM.Business
             }
             else
             {
+                model.CreatedByUserId = sModel.CreatedByUserId;
+                model.CreatedOnDate = sModel.CreatedOnDate;
+                model.UpdateTracking(actorId);
                 sModel = AutoMapperUtils.AutoMap<ProductAttribute, ProductAttribute>(model);
-                sModel.UpdateTracking(actorId);
                 _dataContext.ProductAttribute.Update(sModel);
             }
             await _dataContext.SaveChangesAsync();

@@ -115,7 +115,7 @@ namespace GALREVAN.PIM.Business
         {
             return await _dbContext.ProductTemplates
                 .AsNoTracking()
-                .Where(x => x.ApplicationId == applicationId && !x.IsDeleted && x.DefaultCode == code)
+                .Where(x => x.ApplicationId == applicationId && x.Type == type && !x.IsDeleted && x.DefaultCode == code)
                 .FirstOrDefaultAsync() != null;
         }
 
@@ -135,6 +135,8 @@ namespace GALREVAN.PIM.Business
             }
             else
             {
+                item.CreatedByUserId = exist.CreatedByUserId;
+                item.CreatedOnDate = exist.CreatedOnDate;
                 exist = AutoMapperUtils.AutoMap<ProductTemplate, ProductTemplate>(item);
                 exist.ApplicationId = applicationId;
                 exist.LastModifiedByUserId = actorId;
@@ -152,6 +154,8 @@ namespace GALREVAN.PIM.Business
             var exist = await this.FindAsync(item.Id);
             if (exist != null)
             {
+                item.CreatedByUserId = exist.CreatedByUserId;
+                item.CreatedOnDate = exist.CreatedOnDate;
                 exist = AutoMapperUtils.AutoMap<ProductTemplate, ProductTemplate>(item);
                 exist.LastModifiedByUserId = actorId;
                 exist.LastModifiedOnDate = DateTime.UtcNow;

@@ -90,12 +90,10 @@ namespace GALREVAN.PIM.Business.ProductTemplates.v2
                 
             if (qrEntity != null)
             {
-                if(updatedNodeEntity.MetadataContentObjs != null && updatedNodeEntity.MetadataContentObjs.Any())
-                {
-                    SaveMetadataValue(updatedNodeEntity, "QrImageUrl", "ImageUrl", qrEntity);
-                    SaveMetadataValue(updatedNodeEntity, "QrCode", "Code", qrEntity);
-                    SaveMetadataValue(updatedNodeEntity, "QrId", "Id", qrEntity);
-                }
+                updatedNodeEntity.MetadataContentObjs ??= new List<MetadataValue>();
+                SaveMetadataValue(updatedNodeEntity, "QrImageUrl", "ImageUrl", qrEntity);
+                SaveMetadataValue(updatedNodeEntity, "QrCode", "Code", qrEntity);
+                SaveMetadataValue(updatedNodeEntity, "QrId", "Id", qrEntity);
                 if (isSave)
                 {
                     await _productTemplateV2Repository.SaveAsync(ProductTemplateType, updatedNodeEntity, actor.UserId);

@@ -75,18 +75,12 @@ namespace GALREVAN.PIM.Business
 
             if (queryModel.AttributeIds != null && queryModel.AttributeIds.Any())
             {
-                foreach (var attr in queryModel.AttributeIds)
-                {
-                    predicate = predicate.Or(p => p.AttributeId == attr);
-                }
+                data = data.Where(p => queryModel.AttributeIds.Contains(p.AttributeId));
             }
 
             if (queryModel.ListId != null && queryModel.ListId.Any())
             {
-                foreach (var id in queryModel.ListId)
-                {
-                    predicate = predicate.Or(p => p.Id == id);
-                }
+                data = data.Where(p => queryModel.ListId.Contains(p.Id));
             }
             if (predicate.IsStarted)
             {
@@ -118,8 +112,10 @@ namespace GALREVAN.PIM.Business
             }
             else
             {
+                model.CreatedByUserId = sModel.CreatedByUserId;
+                model.CreatedOnDate = sModel.CreatedOnDate;
+                model.UpdateTracking(actorId);
                 sModel = AutoMapperUtils.AutoMap<ProductAttributeValue, ProductAttributeValue>(model);
-                sModel.UpdateTracking(actorId);
                 _dataContext.ProductAttributeValue.Update(sModel);
             }
             await _dataContext.SaveChangesAsync();

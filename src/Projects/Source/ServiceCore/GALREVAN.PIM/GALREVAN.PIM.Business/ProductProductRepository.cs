@@ -64,6 +64,7 @@ namespace GALREVAN.PIM.Business
                 }
                 catch(Exception ex)
                 {
+                    throw;
                 }
             }
 
@@ -150,7 +151,7 @@ namespace GALREVAN.PIM.Business
 
         public virtual async Task<ProductProduct> FindAsync(Guid applicationId, Guid id)
         {
-            var cacheKey = BuildCacheKey(id);
+            var cacheKey = BuildCacheKey(applicationId, id);
 
             var cacheValue = await _cacheService.GetOrCreate(
                 cacheKey,
@@ -190,7 +191,7 @@ namespace GALREVAN.PIM.Business
         public virtual async Task<ProductProduct> FindByCodeAsync(Guid applicationId, string code, string type)
         {
             return await _dataContext.ProductProducts
-                .FirstOrDefaultAsync(x => x.DefaultCode == code && x.Type == type && !x.IsDeleted);
+                .FirstOrDefaultAsync(x => x.ApplicationId == applicationId && x.DefaultCode == code && x.Type == type && !x.IsDeleted);
         }
 
         /// <summary>
@@ -273,6 +274,10 @@ namespace GALREVAN.PIM.Business
             bool isChangeDateApplyPrice = false;
 
             var productProductBefore = await FindAsync(applicationId, id);
+            if (productProductBefore == null)
+            {
+                throw new ArgumentException("ProductProductNotFound");
+            }
 
             if (productProductBefore.Cost != request.Cost)
             {
@@ -340,6 +345,7 @@ namespace GALREVAN.PIM.Business
             }    
 
             await _dataContext.SaveChangesAsync();
+            InvalidCache(id);
 
             return productProduct;
         }
@@ -350,6 +356,10 @@ namespace GALREVAN.PIM.Business
             bool isChangeDateApplyPrice = false;
 
             var productProductBefore = await FindAsync(id);
+            if (productProductBefore == null)
+            {
+                throw new ArgumentException("ProductProductNotFound");
+            }
 
             if(productProductBefore.Cost != request.Cost)
             {
@@ -417,6 +427,7 @@ namespace GALREVAN.PIM.Business
             }
 
             await _dataContext.SaveChangesAsync();
+            InvalidCache(id);
 
             return productProduct;
         }
@@ -478,6 +489,11 @@ namespace GALREVAN.PIM.Business
         private string BuildCacheKey(Guid id)
         {
             return $"{CachePrefix}{id}";
+        }
+
+        private string BuildCacheKey(Guid applicationId, Guid id)
+        {
+            return $"{CachePrefix}{applicationId}-{id}";
         }
 
         private string BuildCacheMasterKey()
