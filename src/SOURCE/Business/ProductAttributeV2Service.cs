@@ -30,8 +30,6 @@ namespace GALREVAN.PIM.Business
 
 			var querryModel = new ProductAttributeValueQueryModel
 			{
-				CurrentPage = 1,
-				PageSize = 999,
 				AttributeIds = productAttribute.Select(x => x.Id).ToList()
 			};
 			var productAttributeValues = await _productAttributeValueRepositoryV2.ListAllAsync(applicationId, querryModel);
