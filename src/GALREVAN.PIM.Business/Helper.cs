@@ -22,9 +22,9 @@ namespace GALREVAN.PIM.Business
         {
             try
             {
-                var us = new System.Globalization.CultureInfo("vi-vn");
-                us.DateTimeFormat.ShortDatePattern = "dd/MM/yyyy";
-                if (DateTime.TryParse(dateTimeStr, us.DateTimeFormat, System.Globalization.DateTimeStyles.None, out DateTime dt))
+                var culture = new System.Globalization.CultureInfo("vi-vn");
+                culture.DateTimeFormat.ShortDatePattern = "dd/MM/yyyy";
+                if (DateTime.TryParse(dateTimeStr, culture.DateTimeFormat, System.Globalization.DateTimeStyles.None, out DateTime dt))
                 {
                     return dt;
                 }

@@ -11,9 +11,9 @@ namespace GALREVAN.PIM.Business
     {
         Task<Pagination<ProductAttributeValue>> GetAllAsync(Guid applicationId, ProductAttributeValueQueryModel queryModel);
 
-        Task<bool> DeleteAsync(Guid[] deleteId);
+        Task<bool> DeleteAsync(Guid[] deleteIds);
 
-        Task<IEnumerable<ProductAttributeValue>> GetByParentIdAsync(Guid applicationId, Guid parrentId);
+        Task<IEnumerable<ProductAttributeValue>> GetByParentIdAsync(Guid applicationId, Guid parentId);
     }
 
     

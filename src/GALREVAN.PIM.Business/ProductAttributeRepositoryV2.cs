@@ -104,9 +104,9 @@ namespace GALREVAN.PIM.Business
 
         public async Task<ProductAttribute> SaveAsync(Guid applicationId, ProductAttribute model, Guid actorId)
         {
-            var sModel = await FindAsync(applicationId, model.Type, model.Id);
+            var storedModel = await FindAsync(applicationId, model.Type, model.Id);
             model.ApplicationId = applicationId;
-            if (sModel == null)
+            if (storedModel == null)
             {
                 if (model.Id == Guid.Empty)
                 {
@@ -118,11 +118,11 @@ namespace GALREVAN.PIM.Business
             }
             else
             {
-                model.CreatedByUserId = sModel.CreatedByUserId;
-                model.CreatedOnDate = sModel.CreatedOnDate;
+                model.CreatedByUserId = storedModel.CreatedByUserId;
+                model.CreatedOnDate = storedModel.CreatedOnDate;
                 model.UpdateTracking(actorId);
-                sModel = AutoMapperUtils.AutoMap<ProductAttribute, ProductAttribute>(model);
-                _dataContext.ProductAttribute.Update(sModel);
+                storedModel = AutoMapperUtils.AutoMap<ProductAttribute, ProductAttribute>(model);
+                _dataContext.ProductAttribute.Update(storedModel);
             }
             await _dataContext.SaveChangesAsync();
             return AutoMapperUtils.AutoMap<ProductAttribute, ProductAttribute>(model);

@@ -28,11 +28,11 @@ namespace GALREVAN.PIM.Business
 		{
 			var productAttribute = await _productAttributeRepositoryV2.DeleteAsync(applicationId, type, deleteIds);
 
-			var querryModel = new ProductAttributeValueQueryModel
+			var queryModel = new ProductAttributeValueQueryModel
 			{
 				AttributeIds = productAttribute.Select(x => x.Id).ToList()
 			};
-			var productAttributeValues = await _productAttributeValueRepositoryV2.ListAllAsync(applicationId, querryModel);
+			var productAttributeValues = await _productAttributeValueRepositoryV2.ListAllAsync(applicationId, queryModel);
 			if (productAttributeValues.Any())
 			{
 				await _productAttributeValueRepositoryV2.DeleteAsync(productAttributeValues.Select(x => x.Id).ToArray());
@@ -47,13 +47,13 @@ namespace GALREVAN.PIM.Business
 			var attribute = await _productAttributeRepositoryV2.FindAsync(applicationId, type, id);
 			response = attribute.AutoMap<ProductAttribute, ProductAttributeViewModel>();
 
-			var querryModel = new ProductAttributeValueQueryModel
+			var queryModel = new ProductAttributeValueQueryModel
 			{
 				CurrentPage = 1,
 				PageSize = 999,
 				AttributeIds = new List<Guid> { id }
 			};
-			var attributeDetails = await _productAttributeValueRepositoryV2.GetAllAsync(applicationId, querryModel);
+			var attributeDetails = await _productAttributeValueRepositoryV2.GetAllAsync(applicationId, queryModel);
 			if (attributeDetails.Content.Any())
 			{
 				response.ListProductAttributeValuesDetails = attributeDetails.Content.ToList();

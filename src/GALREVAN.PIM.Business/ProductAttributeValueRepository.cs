@@ -26,9 +26,9 @@ namespace GALREVAN.PIM.Business
             _cacheService = cacheService;
         }
 
-        public virtual async Task<bool> DeleteAsync(Guid[] deleteId)
+        public virtual async Task<bool> DeleteAsync(Guid[] deleteIds)
         {
-            foreach (var id in deleteId)
+            foreach (var id in deleteIds)
             {
                 var existRecord = await _dataContext.ProductAttributeValue.FirstOrDefaultAsync(x => x.Id == id);
                 if (existRecord != null)
@@ -67,9 +67,9 @@ namespace GALREVAN.PIM.Business
 
             return await q.GetPagedOrderAsync(queryModel.CurrentPage.Value, queryModel.PageSize.Value, queryModel.Sort);
         }
-        public async Task<IEnumerable<ProductAttributeValue>> GetByParentIdAsync(Guid applicationId, Guid parrentId)
+        public async Task<IEnumerable<ProductAttributeValue>> GetByParentIdAsync(Guid applicationId, Guid parentId)
         {
-            return await _dataContext.ProductAttributeValue.Where(x => x.AttributeId == parrentId && x.ApplicationId == applicationId).ToListAsync();
+            return await _dataContext.ProductAttributeValue.Where(x => x.AttributeId == parentId && x.ApplicationId == applicationId).ToListAsync();
         }
     }
 }

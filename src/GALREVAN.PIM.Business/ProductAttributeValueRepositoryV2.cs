@@ -98,9 +98,9 @@ namespace GALREVAN.PIM.Business
 
         public async Task<ProductAttributeValue> SaveAsync(Guid applicationId, ProductAttributeValue model, Guid actorId)
         {
-            var sModel = await FindAsync(applicationId, model.Id);
+            var storedModel = await FindAsync(applicationId, model.Id);
             model.ApplicationId = applicationId;
-            if (sModel == null)
+            if (storedModel == null)
             {
                 if (model.Id == Guid.Empty)
                 {
@@ -112,11 +112,11 @@ namespace GALREVAN.PIM.Business
             }
             else
             {
-                model.CreatedByUserId = sModel.CreatedByUserId;
-                model.CreatedOnDate = sModel.CreatedOnDate;
+                model.CreatedByUserId = storedModel.CreatedByUserId;
+                model.CreatedOnDate = storedModel.CreatedOnDate;
                 model.UpdateTracking(actorId);
-                sModel = AutoMapperUtils.AutoMap<ProductAttributeValue, ProductAttributeValue>(model);
-                _dataContext.ProductAttributeValue.Update(sModel);
+                storedModel = AutoMapperUtils.AutoMap<ProductAttributeValue, ProductAttributeValue>(model);
+                _dataContext.ProductAttributeValue.Update(storedModel);
             }
             await _dataContext.SaveChangesAsync();
             return AutoMapperUtils.AutoMap<ProductAttributeValue, ProductAttributeValue>(model);

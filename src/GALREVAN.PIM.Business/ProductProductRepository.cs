@@ -35,14 +35,14 @@ namespace GALREVAN.PIM.Business
                 .Where(x => x.ApplicationId == applicationId && x.IsDeleted == false)
                 .ToListAsync(); 
 
-            foreach (var iTem in productTemplates)
+            foreach (var productTemplate in productTemplates)
             {
                 try
                 {
-                    if(iTem != null)
+                    if(productTemplate != null)
                     {
-                        var variantIds = variants.Where(x => x.ProductTmplId == iTem.Id).Select(v => v.Id).ToList();
-                        var defaultVariant = variants.Where(x => x.ProductTmplId == iTem.Id && x.Variants == null).FirstOrDefault();
+                        var variantIds = variants.Where(x => x.ProductTmplId == productTemplate.Id).Select(v => v.Id).ToList();
+                        var defaultVariant = variants.Where(x => x.ProductTmplId == productTemplate.Id && x.Variants == null).FirstOrDefault();
                         if (defaultVariant != null)
                         {
                             // Lấy all records theo id
@@ -52,12 +52,12 @@ namespace GALREVAN.PIM.Business
                             var variantAttributeIds = productAttributeValues.Select(a => a.ProductProductId).ToList();
                             var variantAttribute = variants.Where(x => variantAttributeIds.Contains(x.Id)).ToList();
 
-                            foreach(var iVariant in variantAttribute)
+                            foreach(var variant in variantAttribute)
                             {
-                                iVariant.Cost = defaultVariant.Cost;
-                                iVariant.SalesCouterPrice = defaultVariant.SalesCouterPrice;
-                                iVariant.ResaleCouterPrice = defaultVariant.ResaleCouterPrice;
-                                _dataContext.ProductProducts.Update(iVariant);
+                                variant.Cost = defaultVariant.Cost;
+                                variant.SalesCouterPrice = defaultVariant.SalesCouterPrice;
+                                variant.ResaleCouterPrice = defaultVariant.ResaleCouterPrice;
+                                _dataContext.ProductProducts.Update(variant);
                             }
                         }                       
                     }
@@ -97,20 +97,20 @@ namespace GALREVAN.PIM.Business
         {
             if (queryModel.CompanyBranchId != null)
             {
-                List<ProductCategoryCompanyBranchRel> productCategoryCompanyBranhRel = _dataContext.ProductCategoryCompanyBranchRel
+                List<ProductCategoryCompanyBranchRel> productCategoryCompanyBranchRels = _dataContext.ProductCategoryCompanyBranchRel
                     .Where(x => x.CompanyBranchId.HasValue && x.CompanyBranchId == queryModel.CompanyBranchId)
                     .ToList();
 
-                if (productCategoryCompanyBranhRel == null)
+                if (productCategoryCompanyBranchRels == null)
                     return new Pagination<ProductProductViewModel>()
                     {
                         TotalPages = 0,
                         Collection = null
                     };
 
-                if (productCategoryCompanyBranhRel.Count > 0)
+                if (productCategoryCompanyBranchRels.Count > 0)
                 {
-                    queryModel.ProductCategoryIds = productCategoryCompanyBranhRel.Select(x => x.ProductCategoryId.Value).ToList();
+                    queryModel.ProductCategoryIds = productCategoryCompanyBranchRels.Select(x => x.ProductCategoryId.Value).ToList();
                 }
                 else
                     return new Pagination<ProductProductViewModel>()
@@ -123,12 +123,12 @@ namespace GALREVAN.PIM.Business
             queryModel.ApplicationIds = applicationIds;
             var querySql = QueryExtentions.BuildQueryGetProductProductInformation(_dataContext);
             var queryable = querySql.AppendWhere(queryModel)
-                .OrderBy(x => x.productVariant.IsDefault).ThenByDescending(x => x.productVariant.CreatedOnDate)
+                .OrderBy(x => x.ProductVariant.IsDefault).ThenByDescending(x => x.ProductVariant.CreatedOnDate)
                 .Select(entity =>
                     DtoModel.MapProductProductViewModel(entity));
 
             var resultBeforePagination = queryable.ApplyClientExpressions(queryModel.ClientInputs);
-            var result = await resultBeforePagination.PaginateAsnyc(queryModel);
+            var result = await resultBeforePagination.PaginateAsync(queryModel);
             return result;
         }
 
@@ -202,8 +202,8 @@ namespace GALREVAN.PIM.Business
         {
             var querySql = QueryExtentions.BuildQueryGetProductProductInformation(_dataContext);
 
-            var listResult = await querySql.Where(x => x.productVariant.ApplicationId == applicationId && x.productVariant.IsDeleted == false &&
-                            x.ProductProduct.IsDeleted == false).Select(entity =>
+            var listResult = await querySql.Where(x => x.ProductVariant.ApplicationId == applicationId && x.ProductVariant.IsDeleted == false &&
+                            x.ProductTemplate.IsDeleted == false).Select(entity =>
                     DtoModel.MapProductProductViewModel(entity)).AsNoTracking().ToListAsync();
 
             return listResult;

@@ -12,12 +12,12 @@ using System.Threading.Tasks;
 namespace GALREVAN.PIM.Business
 {
     /// <summary>
-    /// A variant (productVariant) with its product template (ProductProduct) and the template's unit
+    /// A variant with its product template and the template's unit
     /// </summary>
     public class ProductProductInformation
     {
-        public ProductProduct productVariant { get; set; }
-        public ProductTemplate ProductProduct { get; set; }
+        public ProductProduct ProductVariant { get; set; }
+        public ProductTemplate ProductTemplate { get; set; }
         public UomUom Uom { get; set; }
     }
 
@@ -29,29 +29,29 @@ namespace GALREVAN.PIM.Business
                    join template in dataContext.ProductTemplates on variant.ProductTmplId equals template.Id
                    join uom in dataContext.UomUoms on template.UomId equals uom.Id into uoms
                    from uom in uoms.DefaultIfEmpty()
-                   select new ProductProductInformation { productVariant = variant, ProductProduct = template, Uom = uom };
+                   select new ProductProductInformation { ProductVariant = variant, ProductTemplate = template, Uom = uom };
         }
 
         public static IQueryable<ProductProductInformation> AppendWhere(this IQueryable<ProductProductInformation> query, ProductProductQueryModel queryModel)
         {
-            query = query.Where(x => !x.productVariant.IsDeleted && !x.ProductProduct.IsDeleted);
+            query = query.Where(x => !x.ProductVariant.IsDeleted && !x.ProductTemplate.IsDeleted);
 
             if (queryModel.ApplicationIds != null)
-                query = query.Where(x => queryModel.ApplicationIds.Contains(x.productVariant.ApplicationId));
+                query = query.Where(x => queryModel.ApplicationIds.Contains(x.ProductVariant.ApplicationId));
 
             if (queryModel.ProductCategoryIds != null)
-                query = query.Where(x => x.ProductProduct.CategoryId.HasValue && queryModel.ProductCategoryIds.Contains(x.ProductProduct.CategoryId.Value));
+                query = query.Where(x => x.ProductTemplate.CategoryId.HasValue && queryModel.ProductCategoryIds.Contains(x.ProductTemplate.CategoryId.Value));
 
             if (Guid.TryParse(queryModel.UserId, out var userId))
-                query = query.Where(x => x.productVariant.CreatedByUserId == userId);
+                query = query.Where(x => x.ProductVariant.CreatedByUserId == userId);
 
             if (queryModel.ListTextSearch != null && queryModel.ListTextSearch.Any())
             {
                 var predicate = PredicateBuilder.New<ProductProductInformation>();
                 foreach (var ts in queryModel.ListTextSearch)
                 {
-                    predicate = predicate.Or(x => x.ProductProduct.Name.ToLower().Contains(ts.ToLower())
-                        || x.productVariant.DefaultCode.ToLower().Contains(ts.ToLower()));
+                    predicate = predicate.Or(x => x.ProductTemplate.Name.ToLower().Contains(ts.ToLower())
+                        || x.ProductVariant.DefaultCode.ToLower().Contains(ts.ToLower()));
                 }
                 query = query.Where(predicate);
             }
@@ -78,7 +78,7 @@ namespace GALREVAN.PIM.Business
         /// <summary>
         /// Pages the items; a sort asked for orders them where they are, on the client, as the view models are made there
         /// </summary>
-        public static Task<Pagination<T>> PaginateAsnyc<T>(this IQueryable<T> query, PaginationRequest request)
+        public static Task<Pagination<T>> PaginateAsync<T>(this IQueryable<T> query, PaginationRequest request)
         {
             if (!string.IsNullOrWhiteSpace(request.Sort))
                 query = query.ToList().AsQueryable();
@@ -92,18 +92,18 @@ namespace GALREVAN.PIM.Business
         {
             return new ProductProductViewModel
             {
-                Id = entity.productVariant.Id,
-                Name = entity.ProductProduct.Name,
-                DefaultCode = entity.productVariant.DefaultCode,
-                VariantFullName = entity.productVariant.VariantFullName,
-                ProductTmplId = entity.productVariant.ProductTmplId,
-                ProductTmplName = entity.ProductProduct.Name,
-                CategoryId = entity.ProductProduct.CategoryId,
-                CategoryName = entity.ProductProduct.CategoryName,
-                UomId = entity.ProductProduct.UomId,
+                Id = entity.ProductVariant.Id,
+                Name = entity.ProductTemplate.Name,
+                DefaultCode = entity.ProductVariant.DefaultCode,
+                VariantFullName = entity.ProductVariant.VariantFullName,
+                ProductTmplId = entity.ProductVariant.ProductTmplId,
+                ProductTmplName = entity.ProductTemplate.Name,
+                CategoryId = entity.ProductTemplate.CategoryId,
+                CategoryName = entity.ProductTemplate.CategoryName,
+                UomId = entity.ProductTemplate.UomId,
                 UomName = entity.Uom == null ? null : entity.Uom.Name,
-                ListPrice = entity.ProductProduct.ListPrice,
-                Cost = entity.productVariant.Cost
+                ListPrice = entity.ProductTemplate.ListPrice,
+                Cost = entity.ProductVariant.Cost
             };
         }
     }

@@ -125,19 +125,19 @@ namespace GALREVAN.PIM.Business
 
 		public virtual async Task<List<UomCategory>> DeleteManyAsync(Guid applicationId, Guid[] deleteIds)
 		{
-			var listProduct = new List<UomCategory>();
+			var uomCategories = new List<UomCategory>();
 			foreach (var deleteId in deleteIds)
 			{
-				var product = await FindAsync(applicationId, deleteId);
-				if (product == null)
+				var uomCategory = await FindAsync(applicationId, deleteId);
+				if (uomCategory == null)
 				{
 					throw new ArgumentException("UomCategory Not Found");
 				}
 
-				listProduct.Add(product);
+				uomCategories.Add(uomCategory);
 			}
 
-			_dataContext.UomCategories.RemoveRange(listProduct);
+			_dataContext.UomCategories.RemoveRange(uomCategories);
 
 			await _dataContext.SaveChangesAsync();
 
@@ -147,7 +147,7 @@ namespace GALREVAN.PIM.Business
 				InvalidCache(applicationId, deleteId);
 			}
 
-			return listProduct;
+			return uomCategories;
 		}
 
 		public virtual async Task<bool> CheckCodeExist(Guid applicationId,string code, Guid? categoryId)

@@ -36,8 +36,8 @@ public class ProductAttributeRepository : IProductAttributeRepository
             var exist = await _dataContext.ProductAttribute.FirstOrDefaultAsync(x => x.Id == id);
             if (exist != null)
             {
-                var existXAttribute = await _dataContext.ProductTemplates.Where(x => x.MetadataContent.Contains(id.ToString())).FirstOrDefaultAsync();
-                if (existXAttribute == null)
+                var templateUsingAttribute = await _dataContext.ProductTemplates.Where(x => x.MetadataContent.Contains(id.ToString())).FirstOrDefaultAsync();
+                if (templateUsingAttribute == null)
                 {
                     listProductAttribute.Add(exist);
                 }
@@ -46,8 +46,8 @@ public class ProductAttributeRepository : IProductAttributeRepository
 
         foreach (var e in listProductAttribute)
         {
-            var att = _dataContext.ProductAttributeValue.Where(w => w.AttributeId == e.Id);
-            _dataContext.ProductAttributeValue.RemoveRange(att);
+            var attributeValues = _dataContext.ProductAttributeValue.Where(w => w.AttributeId == e.Id);
+            _dataContext.ProductAttributeValue.RemoveRange(attributeValues);
 
             _dataContext.ProductAttribute.Remove(e);
         }
@@ -102,9 +102,9 @@ public class ProductAttributeRepository : IProductAttributeRepository
     {
         var entity = await _dataContext.ProductAttribute.FindAsync(id);
 
-        var qr = AutoMapperUtils.GetIgnoreNullMapper<ProductAttribute, ProductAttributeViewModel>();
+        var mapper = AutoMapperUtils.GetIgnoreNullMapper<ProductAttribute, ProductAttributeViewModel>();
 
-        var result = qr.Map<ProductAttribute, ProductAttributeViewModel>(entity);
+        var result = mapper.Map<ProductAttribute, ProductAttributeViewModel>(entity);
 
         var details = await _dataContext.ProductAttributeValue
                                 .AsNoTracking()
@@ -149,8 +149,8 @@ public class ProductAttributeRepository : IProductAttributeRepository
 
             _dataContext.ProductAttribute.Update(entity);
 
-            var att = _dataContext.ProductAttributeValue.Where(w => w.AttributeId == model.Id);
-            _dataContext.ProductAttributeValue.RemoveRange(att);
+            var attributeValues = _dataContext.ProductAttributeValue.Where(w => w.AttributeId == model.Id);
+            _dataContext.ProductAttributeValue.RemoveRange(attributeValues);
         }
 
         if (details != null && details.Count > 0)

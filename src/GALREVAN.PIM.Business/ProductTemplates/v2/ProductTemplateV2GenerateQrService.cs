@@ -115,12 +115,12 @@ namespace GALREVAN.PIM.Business.ProductTemplates.v2
 
         public virtual void SaveMetadataValue(ProductTemplate updatedNodeEntity, string fieldName, string fieldValueProp, QREntity qrEntity)
         {
-            var oldItem = updatedNodeEntity.MetadataContentObjs
+            var oldItemIndex = updatedNodeEntity.MetadataContentObjs
                                           ?.FindIndex(x => x.FieldName == fieldName);
             var newValues = qrEntity.GetPropValue(fieldValueProp).ToString();
-            if (oldItem != -1)
+            if (oldItemIndex != -1)
             {
-                updatedNodeEntity.MetadataContentObjs[oldItem.GetValueOrDefault(0)].FieldValues = newValues;
+                updatedNodeEntity.MetadataContentObjs[oldItemIndex.GetValueOrDefault(0)].FieldValues = newValues;
             }
             else
             {
