@@ -43,9 +43,8 @@ namespace GALREVAN.PIM.Business
 
 		public async Task<ProductAttributeViewModel> FindAsync(Guid applicationId, string type, Guid id)
 		{
-			var response = new ProductAttributeViewModel();
 			var attribute = await _productAttributeRepositoryV2.FindAsync(applicationId, type, id);
-			response = attribute.AutoMap<ProductAttribute, ProductAttributeViewModel>();
+			var response = attribute.AutoMap<ProductAttribute, ProductAttributeViewModel>();
 
 			var queryModel = new ProductAttributeValueQueryModel
 			{
@@ -69,9 +68,8 @@ namespace GALREVAN.PIM.Business
 
 		public async Task<ProductAttributeViewModel> SaveAsync(Guid applicationId, ProductAttribute model, List<ProductAttributeValue> details, Guid actorId)
 		{
-			var response = new ProductAttributeViewModel();
 			var productAttribute = await _productAttributeRepositoryV2.SaveAsync(applicationId, model, actorId);
-			response = productAttribute.AutoMap<ProductAttribute, ProductAttributeViewModel>();
+			var response = productAttribute.AutoMap<ProductAttribute, ProductAttributeViewModel>();
 
 			response.ListProductAttributeValuesDetails = new List<ProductAttributeValue>();
 			foreach (var i in details)

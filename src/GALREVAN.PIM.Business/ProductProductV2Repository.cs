@@ -138,13 +138,11 @@ namespace GALREVAN.PIM.Business
 
         public async Task<ProductProduct> FindAsync(Guid applicationId, string type, Guid id)
         {
-            var item = await _dbContext.ProductProducts.AsNoTracking().Where(p => p.ApplicationId == applicationId && p.Type == type && p.Id == id).FirstOrDefaultAsync();
-            return item;
+            return await _dbContext.ProductProducts.AsNoTracking().Where(p => p.ApplicationId == applicationId && p.Type == type && p.Id == id).FirstOrDefaultAsync();
         }
         public async Task<ProductProduct> FindAsync(Guid id)
         {
-            var item = await _dbContext.ProductProducts.AsNoTracking().Where(p =>p.Id == id).FirstOrDefaultAsync();
-            return item;
+            return await _dbContext.ProductProducts.AsNoTracking().Where(p =>p.Id == id).FirstOrDefaultAsync();
         }
 
         public async Task<bool> FindByCodeAsync(string code, string type, Guid appId)

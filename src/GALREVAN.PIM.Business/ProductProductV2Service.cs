@@ -38,12 +38,12 @@ namespace GALREVAN.PIM.Business
             {
                 Type = type,
                 IsActive = true,
-                ProductTemplateIds = productProducts.Content.Where(p => p.ProductTmplId != null && p.ProductTmplId.HasValue).Select(p => p.ProductTmplId.Value).ToList()
+                ProductTemplateIds = productProducts.Content.Where(p => p.ProductTmplId.HasValue).Select(p => p.ProductTmplId.Value).ToList()
             };
 
             var productTemplates = await _productTemplateV2Repository.ListAllAsync(applicationId, type, productTemplateQueryModel);
 
-            var uomIds = productTemplates.Where(t => t.UomId != null && t.UomId.HasValue).Select(t => t.UomId.Value).ToList();
+            var uomIds = productTemplates.Where(t => t.UomId.HasValue).Select(t => t.UomId.Value).ToList();
             var uoms = await _uomUomV2Repository.FindAsync(applicationId, uomIds);
 
             var result = productProducts.Content
@@ -77,7 +77,7 @@ namespace GALREVAN.PIM.Business
                    Description = x.ProductProduct.Description,
                    Active = x.ProductProduct.Active,
                    MetadataContentObjs = x.ProductProduct.MetadataContentObjs,
-                   CategoryId = pt?.ProductTemplate.CategoryId ?? null,
+                   CategoryId = pt?.ProductTemplate.CategoryId,
                    CategoryName = pt?.ProductTemplate.CategoryName,
                    ApplicationId = x.ProductProduct.ApplicationId
                }

@@ -157,9 +157,7 @@ namespace GALREVAN.PIM.Business
 
         public async Task<bool> CheckCodeExistAsync(Guid applicationId, string code)
         {
-            var uomCategory = await _uomCategoryRepository.CheckCodeExist(applicationId, code);
-
-            return uomCategory;
+            return await _uomCategoryRepository.CheckCodeExist(applicationId, code);
         }
 
         public async Task<UomCategoryResponseModel> SaveAsync(
@@ -224,7 +222,7 @@ namespace GALREVAN.PIM.Business
                         Factor = uomUom.Factor,
                         Rounding = uomUom.Rounding,
                         Active = uomUom.Active,
-                        CategoryId = uomUom.CategoryId ?? (Guid?)null
+                        CategoryId = uomUom.CategoryId
                     });
                 }
 
@@ -310,7 +308,7 @@ namespace GALREVAN.PIM.Business
                         Factor = uomUom.Factor,
                         Rounding = uomUom.Rounding,
                         Active = uomUom.Active,
-                        CategoryId = uomUom.CategoryId ?? (Guid?)null,
+                        CategoryId = uomUom.CategoryId,
                     });
                 }
 

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
 using GALREVAN.PIM.DB;
 using LinqKit;
-using GALREVAN.PIM.Business.Constants;
 using GALREVAN.PIM.Entities;
 using GALREVAN.PIM.Business.Models;
 
@@ -27,7 +26,6 @@ namespace GALREVAN.PIM.Business
 
         private IQueryable<UomUom> BuildUomUomQuery(Guid applicationId, UomUomQueryModel queryModel)
         {
-            var type = new UomType();
             var query = _dataContext.UomUoms.AsNoTracking().Where(u => u.ApplicationId == applicationId);
 
             if (queryModel.Active != null)
