@@ -90,22 +90,22 @@ namespace GALREVAN.PIM.Business.Implementations
             }
             else
             {
-                var dbuomUom = await GetAsync(applicationId, uomUom.Id);
-                if (dbuomUom is null)
+                var dbUomUom = await GetAsync(applicationId, uomUom.Id);
+                if (dbUomUom is null)
                 {
                     throw new ArgumentException("UomUom Not Found");
                 }
 
                 // mapping value
 
-                dbuomUom.Name = uomUom.Name;
-                dbuomUom.MeasureType = uomUom.MeasureType;
-                dbuomUom.Metadata = uomUom.Metadata;
-                dbuomUom.LastModifiedOnDate = DateTime.Now;
-                dbuomUom.LastModifiedByUserId = actorId;
+                dbUomUom.Name = uomUom.Name;
+                dbUomUom.MeasureType = uomUom.MeasureType;
+                dbUomUom.Metadata = uomUom.Metadata;
+                dbUomUom.LastModifiedOnDate = DateTime.Now;
+                dbUomUom.LastModifiedByUserId = actorId;
 
-                _dataContext.UomUoms.Update(dbuomUom);
-                uomUom = dbuomUom;
+                _dataContext.UomUoms.Update(dbUomUom);
+                uomUom = dbUomUom;
             }
             await _dataContext.SaveChangesAsync();
             InvalidCache(applicationId, uomUom.Id);
@@ -113,7 +113,7 @@ namespace GALREVAN.PIM.Business.Implementations
         }
         public virtual async Task<List<UomUom>> DeleteManyAsync(Guid applicationId, Guid[] deleteIds)
         {
-            var listuomUom = new List<UomUom>();
+            var listUomUom = new List<UomUom>();
             foreach (var id in deleteIds)
             {
                 var uomUom = await GetAsync(applicationId, id);
@@ -121,15 +121,15 @@ namespace GALREVAN.PIM.Business.Implementations
                 {
                     throw new ArgumentException("UomUom Not Found");
                 }
-                listuomUom.Add(uomUom);
+                listUomUom.Add(uomUom);
             }
-            _dataContext.UomUoms.RemoveRange(listuomUom);
+            _dataContext.UomUoms.RemoveRange(listUomUom);
             await _dataContext.SaveChangesAsync();
             foreach (var id in deleteIds)
             {
                 InvalidCache(applicationId, id);
             }
-            return listuomUom;
+            return listUomUom;
         }
         #region Cache
 
